@@ -64,7 +64,7 @@ public class Player {
 	public void OnAccelerateZ (object acceleration){
 		if(acceleration != null){
 			Transform t = _cube.transform;
-			if(t.position.z < 5 && t.position.z > -5){
+			if(t.position.z <= 5 && t.position.z >= (-5)){
 				float newAcceleration = (float)acceleration;
 				t.Translate (Vector3.forward * newAcceleration / 20, Camera.main.transform);
 			}else{

@@ -109,7 +109,7 @@ public class RenbedorDocent : MonoBehaviour
     }
     if (GUI.Button(new Rect(250,240,200,180),"Game 1: Stop"))
     {
-      Renbedor.RenbedorEvent newMessage = Renbedor.RenbedorEvent.FromString("game:gameID=game2,option=stop");
+      Renbedor.RenbedorEvent newMessage = Renbedor.RenbedorEvent.FromString("game:gameID=game1,option=stop");
       conn.DispatchEventToGameLauncher(newMessage);
       renbedorEventString += "\n" + newMessage;
     }

@@ -70,6 +70,13 @@ public class RenbedorDemo : MonoBehaviour {
   }
 
   void Update () {
+    foreach (Client client in serverConnection.clients)
+    {
+      Player player = players[client.Username()];
+      player.OnAccelerateX(client.GetStateVar("x-accel"));
+      player.OnAccelerateY(client.GetStateVar("y-accel"));
+      player.OnAccelerateZ(client.GetStateVar("z-accel"));
+    }
   }
 
   void OnGUI()
@@ -170,6 +177,7 @@ public class RenbedorDemo : MonoBehaviour {
     Debug.Log("RenbedorDemo : OnClientConnected : " + client.Username());
     string username = client.Username();
     Player player = new Player(0, username);
+    player.cube = Instantiate(playerCube);
     // Add throws on a duplicate username, so a client that connects twice without disconnecting
     // raises an exception.
     players.Add(username, player);
