@@ -275,7 +275,7 @@ namespace UnityEngine
     /// <summary>What the last frame showed: the background, each box and button, each instance.</summary>
     public static string Screen()
     {
-      StringBuilder screen = new StringBuilder("background: " + (Camera.main == null ? "none" : Camera.main.backgroundColor.ToString()));
+      StringBuilder screen = new StringBuilder("background: " + Camera.main.backgroundColor);
       foreach (string element in GUI.drawn) screen.Append("\n").Append(element);
       foreach (GameObject instance in instances) screen.Append("\nobject: ").Append(instance.name).Append(" ").Append(instance.transform.position);
       return screen.ToString();
