@@ -13,8 +13,6 @@ namespace Renbedor
 /// </summary>
 public class ClientConnection : Connection
 {
-  const string kSTATE = "state";
-
   static ClientConnection instance;
   readonly Dictionary<string, float> sent = new Dictionary<string, float>();
 

@@ -20,6 +20,10 @@ public abstract class Connection : MonoBehaviour
   protected const string kLAUNCHER = "launcher";
   protected const string kDOCENT = "docent";
   protected const string kREGISTERED = "registered";
+  protected const string kSTATE = "state";
+  protected const string kGAME_START = "gameStart";
+  protected const string kGAME_PAUSE = "gamePause";
+  protected const string kGAME_END = "gameEnd";
   const int kPORT = 7777;
 
   static string serverAddress = "localhost";

@@ -46,17 +46,17 @@ public class LauncherConnection : Connection
 
   public void StartGame(string gameID)
   {
-    Send(kGAME_ENGINE, RenbedorEvent.FromString("gameStart:gameID=" + gameID));
+    Send(kGAME_ENGINE, RenbedorEvent.FromString(kGAME_START + ":gameID=" + gameID));
   }
 
   public void PauseGame(string gameID)
   {
-    Send(kGAME_ENGINE, RenbedorEvent.FromString("gamePause:gameID=" + gameID));
+    Send(kGAME_ENGINE, RenbedorEvent.FromString(kGAME_PAUSE + ":gameID=" + gameID));
   }
 
   public void QuitGame(string gameID)
   {
-    Send(kGAME_ENGINE, RenbedorEvent.FromString("gameEnd:gameID=" + gameID));
+    Send(kGAME_ENGINE, RenbedorEvent.FromString(kGAME_END + ":gameID=" + gameID));
   }
 
   protected override string UserName()

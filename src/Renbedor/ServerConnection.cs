@@ -14,10 +14,6 @@ namespace Renbedor
 public class ServerConnection : Connection
 {
   const string kINIT = "init";
-  const string kSTATE = "state";
-  const string kGAME_START = "gameStart";
-  const string kGAME_PAUSE = "gamePause";
-  const string kGAME_END = "gameEnd";
 
   static ServerConnection instance;
 
