@@ -35,6 +35,7 @@ public class GUIIntermediate : MonoBehaviour
   void Awake ()
   {
     Application.targetFrameRate = 60;
+    Input.gyro.enabled = true;
     camera.backgroundColor = Color.red;
 
     Renbedor.ClientConnection.SetServerAddress(customServerAddress);

@@ -59,6 +59,7 @@ public class RenbedorControllerGame1 : MonoBehaviour
 	/// </summary>
 	void Awake () {
 		Application.targetFrameRate = 60;
+		Input.gyro.enabled = true;
 		camera.backgroundColor = Color.red;
 		ClientConnection.SetServerAddress(customServerAddress);
 		conn = ClientConnection.Instance;
@@ -186,11 +187,12 @@ public class RenbedorControllerGame1 : MonoBehaviour
 			showInitButtons = true;
 			string mssgInitButtons = evt.ToString();
 			// For a string such as "init:a=X,b=Y", the text after "init" is split on ',' then '=',
-			// giving "X" and "Y". A pair without exactly one '=' is skipped. Options are appended,
-			// so a second init event lists them again after the old ones.
+			// giving "X" and "Y". A pair without exactly one '=' is skipped. A new init event
+			// replaces the options of the last one.
 			string options = mssgInitButtons.Substring(kGAME_READY.Length);	
 			
 			//fill array with options
+			optionsArray.Clear();
 			
 			string[] pairs = options.Split (new Char[]{new Char[]{','}[0]} );
 			foreach (string pair in pairs) {

@@ -57,6 +57,7 @@ public class RenbedorControllerGame2 : MonoBehaviour
 	/// </summary>
 	void Awake () {
 		Application.targetFrameRate = 60;
+		Input.gyro.enabled = true;
 		camera.backgroundColor = Color.red;
 		ClientConnection.SetServerAddress(customServerAddress);
 		conn = ClientConnection.Instance;
@@ -183,11 +184,12 @@ public class RenbedorControllerGame2 : MonoBehaviour
 			showInitButtons = true;
 			string mssgInitButtons = evt.ToString();
 			// With "init:a=X,b=Y" this yields ":a=X,b=Y", which becomes options "X" and "Y". Pairs
-			// that do not have exactly one '=' are dropped. Repeated init events append
-			// duplicates.
+			// that do not have exactly one '=' are dropped. A new init event replaces the old
+			// options.
 			string options = mssgInitButtons.Substring(kGAME_READY.Length);	
 			
 			//fill array with options
+			optionsArray.Clear();
 			
 			string[] pairs = options.Split (new Char[]{new Char[]{','}[0]} );
 			foreach (string pair in pairs) {

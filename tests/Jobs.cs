@@ -101,9 +101,11 @@ public class Launcher
     using App docent = App.Script(port, "RenbedorDocent");
     docent.WaitFor("background: green");
     docent.Type("Game 1: Start");
+    docent.WaitFor("\\ngame:gameID=game1");
+    docent.Type("Game 2: Start");
     launcher.WaitFor("OnGameLoad = game1");
     launcher.WaitFor(screen => screen.StartsWith("screen") && !screen.Contains("Renbedor Duck Hunt"), "hidden tiles");
-    launcher.WaitFor("OpenURL: game1://");
+    Assert.Equal("log: OpenURL: game2://", launcher.WaitFor(entry => entry.StartsWith("log: OpenURL"), "opened game"));
   }
 
   [Fact]
@@ -134,7 +136,7 @@ public class DemoGame
     using App docent = App.Script(port, "RenbedorDocent");
     using App game = App.Script(port, "RenbedorDemo", "--app", "game1");
     using App phone = App.Script(port, "RenbedorControllerGame2");
-    docent.WaitFor("background: green");
+    docent.WaitFor("From Server: registered");
     game.WaitFor("button: game1");
     phone.WaitFor("button: ready");
     phone.Type("ready");
@@ -151,7 +153,9 @@ public class DemoGame
     docent.Type("Game 1: Stop");
     Assert.True(game.Exited());
     phone.WaitFor("LoadLevel: RenbedorIntermediate");
-    phone.WaitFor("background: yellow");
+    // The game's leaving can turn the phone magenta in the same frame as gameEnd's yellow.
+    string ended = phone.WaitFor("From Server: gameEnd");
+    Assert.True(ended.Contains("background: yellow") || ended.Contains("background: magenta"), ended);
   }
 }
 

@@ -68,7 +68,10 @@ public class DataFiles : IDisposable
   public void AScoreboardLoadsAddsUpdatesAndSavesAGamesScores()
   {
     Directory.SetCurrentDirectory(empty);
-    Assert.Empty(new Scoreboard("Test Game").scoresList);
+    Scoreboard first = new Scoreboard("Test Game");
+    Assert.Empty(first.scoresList);
+    first.Destroy();
+    Assert.True(File.Exists("testgame"));
     File.WriteAllText("testgame", "<scores><score name=\"ann\" score=\"10\" datetime=\"5\" /></scores>");
     Scoreboard scoreboard = new Scoreboard("Test Game");
     Player bob = new Player(7, "bob");

@@ -74,6 +74,8 @@ public class RenbedorLauncher : MonoBehaviour
     // proactively quit any running instance
     OnGameEnd(gameID);
     ShowTitles = false;
+    // A newer load replaces a launch that is still pending.
+    StopAllCoroutines();
     StartCoroutine(LaunchGame(gameID));
   }
 
@@ -110,8 +112,6 @@ public class RenbedorLauncher : MonoBehaviour
     {
       Debug.Log("RenbedorLauncher : invalid game ID = " + gameID);
     }
-    // This also stops any other coroutine on this launcher, including a second pending launch.
-    StopAllCoroutines();
   }
 
   // A game ID names the game app's URL scheme: a letter followed by letters, digits, '+', '-' or '.'

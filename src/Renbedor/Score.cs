@@ -95,11 +95,13 @@ namespace Renbedor {
 				}
 			} else {
 				Debug.LogError ("Could not load requested XML resource");
+				xmlDoc = new XmlDocument ();
+				xmlDoc.AppendChild (xmlDoc.CreateElement ("scores"));
 			}
 		}
 		
 		/// <summary>
-		/// This needs a successful load, since xmlDoc is null otherwise. RemoveAll drops every
+		/// Without a score file, load starts an empty document for this to write. RemoveAll drops every
 		/// child and attribute of the root before rewriting it from scoresList, so the file mirrors
 		/// the list.
 		/// </summary>

@@ -174,6 +174,7 @@ namespace UnityEngine
 
   public class Gyroscope
   {
+    public bool enabled;
     public Vector3 rotationRate;
   }
 
