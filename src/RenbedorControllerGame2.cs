@@ -191,9 +191,9 @@ public class RenbedorControllerGame2 : MonoBehaviour
 			//fill array with options
 			optionsArray.Clear();
 			
-			string[] pairs = options.Split (new Char[]{new Char[]{','}[0]} );
+			string[] pairs = options.Split (',');
 			foreach (string pair in pairs) {
-				string[] values = pair.Split (new Char[]{new Char[]{'='}[0]} );
+				string[] values = pair.Split ('=');
 				if(values.Length == 2){
 					optionsArray.Add(values[1]);	
 				}
