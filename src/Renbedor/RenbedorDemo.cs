@@ -38,13 +38,12 @@ public class RenbedorDemo : MonoBehaviour {
     // On macOS the data path ends in "Name.app/Contents", so "/Users/x/Foo.app/Contents" becomes
     // "/Users/x/Foo.app", then "Foo.app", and the game ID is "Foo".
     appPath = appPath.Replace("/Contents",string.Empty); 
-    string[] delimiters0 = new string[]{"/"};
-    string[] appPathArray = appPath.Split(delimiters0,StringSplitOptions.RemoveEmptyEntries);
+    string[] pathDelimiters = new string[]{"/"};
+    string[] appPathArray = appPath.Split(pathDelimiters,StringSplitOptions.RemoveEmptyEntries);
     string appName = appPathArray[appPathArray.Length - 1];
     string[] delimiters = new string[]{".app"};
     string[] gameIDArray = appName.Split(delimiters,StringSplitOptions.RemoveEmptyEntries);
-    string tmpGameID = gameIDArray[0];
-    gameId = tmpGameID;
+    gameId = gameIDArray[0];
     // Video device settings
     Screen.showCursor = false;
     players = new Dictionary<string, Player>();
@@ -89,13 +88,11 @@ public class RenbedorDemo : MonoBehaviour {
       }
       if (serverConnection.gameStarted)
       {
-        string label = "Game Started";
-        GUI.Button(new Rect(265, 10, 250, 50), label);
+        GUI.Button(new Rect(265, 10, 250, 50), "Game Started");
       }
       if (serverConnection.gamePaused)
       {
-        string label = "Game Paused";
-        GUI.Button(new Rect(265, 65, 250, 50), label);
+        GUI.Button(new Rect(265, 65, 250, 50), "Game Paused");
       }
       if (players.Count > -1)
       {
