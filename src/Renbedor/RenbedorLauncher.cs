@@ -6,7 +6,7 @@ namespace Renbedor
 {
 public class RenbedorLauncher : MonoBehaviour
 {
-  const string applicationURLSuffix = ":" + "//"; 
+  const string applicationURLSuffix = "://";
 
   LauncherConnection launcherConnection;
   bool launcherConnected = false;
