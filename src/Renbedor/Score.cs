@@ -8,7 +8,7 @@ namespace Renbedor {
 	{
 		private string _playerName;
 		private int _score;
-		private int _datetimeMS;
+		private int _datetimeSeconds;
 		private int _id;
 
 		public Score(string playerName, int score)
@@ -36,15 +36,15 @@ namespace Renbedor {
 		}
 		
 		/// <summary>
-		/// addPlayerScore stores whole seconds since a fixed epoch here, not milliseconds; 90
-		/// minutes after it gives 5400.
+		/// addPlayerScore stores whole seconds since a fixed epoch here; 90 minutes after it gives
+		/// 5400.
 		/// </summary>
-		public int datetimeMS{
+		public int datetimeSeconds{
 			set {
-				_datetimeMS = value;
+				_datetimeSeconds = value;
 			}
 			get {
-				return _datetimeMS;
+				return _datetimeSeconds;
 			}
 		}
 		
@@ -115,7 +115,7 @@ namespace Renbedor {
 				
 				string name = score.playerName;
 				string points = score.score.ToString();
-				string datetime = score.datetimeMS.ToString ();
+				string datetime = score.datetimeSeconds.ToString ();
 				
 				xe.SetAttribute("name",name);
 				xe.SetAttribute("score",points);
@@ -137,22 +137,22 @@ namespace Renbedor {
 		/// also changes them.
 		/// </summary>
 		public void addScoreRow(String name, int scoreValue, int datetime){
-			Score s1 = new Score(name, scoreValue);
-			s1.datetimeMS = datetime;
-			scoresList.Add(s1);
+			Score score = new Score(name, scoreValue);
+			score.datetimeSeconds = datetime;
+			scoresList.Add(score);
 		}
 		
 		/*
 		 * adds a player to the current game session
 		 */
 		public void addPlayerScore(Player player){
-			Score s1 = new Score(player.name, player.score);
-			s1.id = player.id;
+			Score score = new Score(player.name, player.score);
+			score.id = player.id;
 			TimeSpan t = DateTime.UtcNow - new DateTime(2014,1,1,0,0,0);
 			// An int holds about 68 years of seconds before the cast overflows.
 			int secondsSince2014 = (int)t.TotalSeconds;
-			s1.datetimeMS = secondsSince2014;
-			scoresList.Add(s1);
+			score.datetimeSeconds = secondsSince2014;
+			scoresList.Add(score);
 		}
 
 		public void updatePlayerScore(Player player){
